@@ -1,0 +1,7 @@
+namespace FenteTro
+{
+    public interface ICanSetPathProperty
+    {
+        string Path { get; set; }
+    }
+}
