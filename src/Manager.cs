@@ -53,6 +53,7 @@ namespace FenteTro {
             #region Data Init
             _DataTransformer = new DataTransformer();
             
+            _ThumbManager = new ThumbManagerMultiThreaded();
             _Gallery = new MediaGallery_Transformable();
             _GalleryConfig = new MediaGallery_Config(_Gallery);
             _SkinManager = new SkinManager();
@@ -102,7 +103,7 @@ namespace FenteTro {
                 // A reconcile failure is only reported, so startup goes on with whatever the DB
                 // import left behind.
                 try {
-                    _Gallery.Reconcile();
+                    _Gallery.Update();
                 } catch(Exception e) {
                     MessageBox.Show("Unable to Reconcile Thumb DB. Major Error.\r\nFile: " + _GalleryDBPath + "\r\nError Message:\r\n" + e.ToString(), "Internal Error");
                 }

@@ -2,7 +2,7 @@ using System;
 
 namespace FenteTro {
     public class MyNavigationNode {
-        public enum DisplayState { Home, FolderGroupPreview, FolderPreview, FolderGroup, OneFolder };
+        public enum DisplayState { Home, Overview, FolderGroupPreview, FolderPreview, FolderGroup, OneFolder };
         public string Path;
         public DisplayState DisplayMode;
         public MyNavigationNode() { }

@@ -1,6 +1,5 @@
 using System.Windows;  
 using System.Windows.Threading;
-using ZENRETIX_Basics;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Controls;
