@@ -501,11 +501,11 @@ namespace FenteTro
                         }
                         break;
                     }
-                // The step is (Count+1)/toCount, at least 1 here, and may give more than toCount
-                // items. For example, Count 10 and toCount 3 give step 3 and indices 0, 3, 6, 9.
+                // The step is (Count+1)/toCount, at least 1 here, and at most toCount items are
+                // kept. For example, Count 10 and toCount 3 give step 3 and indices 0, 3, 6.
                 case ReduceDetailOption.Uniform:
                     {                        
-                        for (int i = 0; i < list.Count; i += (list.Count + 1) / toCount)
+                        for (int i = 0; i < list.Count && outputPaths.Count < toCount; i += (list.Count + 1) / toCount)
                         {
                             outputPaths.Add(list[i]);
                         }

@@ -65,9 +65,9 @@ namespace FenteTro {
 
         public System.Collections.ObjectModel.Collection<string> ToHistoryString() {
             System.Collections.ObjectModel.Collection<string> navThreadString = new System.Collections.ObjectModel.Collection<string>();
-            // The loop bound is _currentKey - 1, so with the cursor at 3 only entries 0 and 1 are
+            // Every entry before the cursor, so with the cursor at 3 entries 0, 1 and 2 are
             // returned.
-            for (int i = 0; i < _currentKey - 1; i++)
+            for (int i = 0; i < _currentKey; i++)
                 navThreadString.Add(_navThread[i].Path);
             return navThreadString;
         }

@@ -40,5 +40,15 @@ namespace FenteTro.Tests
             Assert.Equal("x", navigation.Get().Path);
             Assert.False(navigation.HasNext());
         }
+
+        [Fact]
+        public void HistoryListsEveryEntryBeforeTheCursorAndFutureEveryOneAfter()
+        {
+            MyNavigation navigation = History("a", "b", "c", "d", "e");
+            navigation.Previous();
+
+            Assert.Equal(new[] { "a", "b", "c" }, navigation.ToHistoryString());
+            Assert.Equal(new[] { "e" }, navigation.ToFutureString());
+        }
     }
 }

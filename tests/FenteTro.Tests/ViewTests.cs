@@ -83,6 +83,8 @@ namespace FenteTro.Tests
 
                 MediaGallery_Transformable._reduceDetailOption = MediaGallery_Transformable.ReduceDetailOption.Continues;
                 Assert.Equal(new[] { "0", "1", "2" }, MediaGallery_Transformable.ST_ReducedCollection(ten, 3));
+                MediaGallery_Transformable._reduceDetailOption = MediaGallery_Transformable.ReduceDetailOption.Uniform;
+                Assert.Equal(new[] { "0", "3", "6" }, MediaGallery_Transformable.ST_ReducedCollection(ten, 3));
                 MediaGallery_Transformable._reduceDetailOption = MediaGallery_Transformable.ReduceDetailOption.Spectrum;
                 Assert.Equal(new[] { "0", "2", "5", "7" }, MediaGallery_Transformable.ST_ReducedCollection(ten, 4));
             }
