@@ -95,6 +95,7 @@ namespace FenteTro {
 
             if (new DirectoryInfo(_MyGalleryDataPath).Exists == false) {
                 _Gallery.Add(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures));
+                new Window_Welcome().ShowDialog();
             } else {
                 ParseConfigCodeSnippet(_ThumbManagerConfigPath, "Thumb Image Configuration", _ThumbManager);
                 // The gallery DB is parsed and reconciled before the gallery config, which is
