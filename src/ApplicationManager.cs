@@ -176,8 +176,9 @@ namespace FenteTro
             {
                 try
                 {
-                    //  Initialize an HttpWebRequest for the current URL.
-                    HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create("http://updates.gallery-server.example/Documents/new_version.xml");
+                    //  Initialize an HttpWebRequest for the current URL. FENTETRO_UPDATE_URL, when set,
+                    //  points it at another server, such as stubs/ served on this machine.
+                    HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("FENTETRO_UPDATE_URL") ?? "http://updates.gallery-server.example/Documents/new_version.xml");
                     HttpWebResponse webResponse = (HttpWebResponse)webReq.GetResponse();
                     Stream receiveStream = webResponse.GetResponseStream();
                     Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
@@ -240,6 +241,7 @@ namespace FenteTro
                         while (reader.IsEmptyElement) { reader.Read(); }
                     }
                     reader.ReadEndElement();
+                    reader.Close();
                 }
                 catch (Exception error)
                 {

@@ -97,8 +97,9 @@ namespace FenteTro
         {
             Process p = new Process();
             p.EnableRaisingEvents = false;
-            // With UseShellExecute defaulting to true on .NET Framework, the shell opens the URL
-            // in the default browser.
+            // With UseShellExecute, which is false by default on .NET, the shell opens the URL in
+            // the default browser.
+            p.StartInfo.UseShellExecute = true;
             p.StartInfo.FileName = _URL;
             p.Start();
 
