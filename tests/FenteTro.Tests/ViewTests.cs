@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Xunit;
@@ -44,8 +45,8 @@ namespace FenteTro.Tests
                 Assert.Equal("root:3/0 sub:2/0 deep:1/0", Shape(Show(manager, tree.Root, MyNavigationNode.DisplayState.FolderPreview)));
                 Assert.Equal("root:3/0 sub:2/0", Shape(Show(manager, tree.Root, MyNavigationNode.DisplayState.FolderGroup)));
                 Assert.Equal("sub:2/0", Shape(Show(manager, tree.Sub, MyNavigationNode.DisplayState.OneFolder)));
-                Assert.Equal("root:3/0", Shape(Show(manager, tree.Root + "/gone", MyNavigationNode.DisplayState.OneFolder)));
-                Assert.Equal(tree.Deep + "/d1.jpeg", Show(manager, tree.Deep, MyNavigationNode.DisplayState.OneFolder).SubFolders[0].Images[0].Path);
+                Assert.Equal("root:3/0", Shape(Show(manager, Path.Combine(tree.Root, "gone"), MyNavigationNode.DisplayState.OneFolder)));
+                Assert.Equal(Path.Combine(tree.Deep, "d1.jpeg"), Show(manager, tree.Deep, MyNavigationNode.DisplayState.OneFolder).SubFolders[0].Images[0].Path);
                 Assert.Equal(before, manager._Gallery.ExportXML());
             }
         }
@@ -61,7 +62,7 @@ namespace FenteTro.Tests
 
                 ImageFolder deep = transformer.MediaGalleryToImageFolder(gallery, true).SubFolders[0];
                 Assert.Equal(2, deep.SubFolders.Count);
-                Assert.Equal("d1.jpeg", deep.SubFolders.Single(f => f.Name == "sub").SubFolders[0].Images[0].Path.Split('/').Last());
+                Assert.Equal(Path.Combine(tree.Deep, "d1.jpeg"), deep.SubFolders.Single(f => f.Name == "sub").SubFolders[0].Images[0].Path);
                 Assert.Empty(transformer.MediaGalleryToImageFolder(gallery, false).SubFolders[0].SubFolders);
             }
         }
