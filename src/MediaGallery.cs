@@ -57,7 +57,11 @@ namespace FenteTro
         #region Update Methods
         public void Update()
         {
-            foreach (MediaFolder mf in _mediaFolders)
+            // The roots are copied under the lock that the edit methods take, so that a root added,
+            // removed or moved while Update_threaded scans does not break the loop.
+            MediaFolder[] roots;
+            lock (this) { roots = new MediaFolder[_mediaFolders.Count]; _mediaFolders.CopyTo(roots, 0); }
+            foreach (MediaFolder mf in roots)
             {
                 mf.Update();
             }
@@ -157,7 +161,7 @@ namespace FenteTro
             int index = CollectionIndex(mediaFolder.Path);
             if (index < 0)
             {
-                _mediaFolders.Add(mediaFolder);
+                lock (this) { _mediaFolders.Add(mediaFolder); }
             }
         }
         public void Add(String path)
@@ -165,13 +169,13 @@ namespace FenteTro
             int index = CollectionIndex(path);
             if (index < 0)
             {
-                _mediaFolders.Add(new MediaFolder(path));
+                lock (this) { _mediaFolders.Add(new MediaFolder(path)); }
             }
         }        
         public void Remove(String path)
         {
             int index = CollectionIndex(path);
-            if (index > -1) { _mediaFolders.RemoveAt(index); }
+            if (index > -1) { lock (this) { _mediaFolders.RemoveAt(index); } }
         }
         /// <summary>
         /// Normalises the path to a full path and compares it in upper case, so "c:\pics" and
@@ -196,8 +200,11 @@ namespace FenteTro
             if (index > -1)
             {
                 MediaFolder temp = _mediaFolders[index];
-                _mediaFolders.RemoveAt(index);
-                _mediaFolders.Insert(toIndex, temp);
+                lock (this)
+                {
+                    _mediaFolders.RemoveAt(index);
+                    _mediaFolders.Insert(toIndex, temp);
+                }
             }
         }
         /// <summary>
@@ -224,7 +231,7 @@ namespace FenteTro
         /// </summary>
         public void ResetToDefault()
         {
-            _mediaFolders.Clear();
+            lock (this) { _mediaFolders.Clear(); }
             Add(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures));
         }
         #endregion Edit Methods

@@ -70,17 +70,26 @@ namespace FenteTro.Tests
         public void ThreadedUpdateRescansAfterItsDelay()
         {
             using (TempTree tree = new TempTree())
+            using (TempTree other = new TempTree("other"))
+            using (TempTree extra = new TempTree("extra"))
             {
                 MediaGallery gallery = new MediaGallery();
                 gallery.Add(tree.Root);
+                gallery.Add(other.Root);
+                gallery.Add(tree.Sub);
                 TempTree.Touch(Path.Combine(tree.Sub, "new.png"));
 
+                MediaFolder last = gallery._mediaFolders[2];
                 gallery.Update_threaded(ThreadPriority.Normal, 500);
-                Assert.Equal(2, gallery.Find(tree.Sub)._imagePaths.Count);
+                Assert.Equal(2, last._imagePaths.Count);
 
+                // A root is added and removed again and again until the scan has done the last root.
                 DateTime until = DateTime.Now.AddSeconds(10);
-                while (gallery.Find(tree.Sub)._imagePaths.Count < 3 && DateTime.Now < until)
-                    Thread.Sleep(20);
+                while ((last._imagePaths.Count < 3 || last._subFolders.Count < 1) && DateTime.Now < until)
+                {
+                    gallery.Add(extra.Root);
+                    gallery.Remove(extra.Root);
+                }
                 Assert.Equal(new[] { "new.png", "s1.jpg", "s2.gif" }, Names(gallery.Find(tree.Sub)._imagePaths));
             }
         }
