@@ -376,7 +376,8 @@ namespace FenteTro
         /// <summary>
         /// Merges only the roots' own files into one folder; their subfolders are not carried over.
         /// The path starts as the first root's path and is replaced when the current directory path
-        /// is longer than the next root's parent path.
+        /// is longer than the next root's parent path, or when the next root is a drive root, which
+        /// has no parent.
         /// </summary>
         public void MergeToOneFolder()
         {
@@ -384,7 +385,7 @@ namespace FenteTro
 
             foreach (MediaFolder inputMF in _mediaFolders)
             {
-                if (mf.Path == "" || mf.Directory.FullName.Length > inputMF.Directory.Parent.FullName.Length) { mf.Path_NoUpdate = inputMF.Path; }
+                if (mf.Path == "" || inputMF.Directory.Parent == null || mf.Directory.FullName.Length > inputMF.Directory.Parent.FullName.Length) { mf.Path_NoUpdate = inputMF.Path; }
                 foreach (String path in inputMF._imagePaths) { mf._imagePaths.Add(path); }
                 foreach (String path in inputMF._videoPaths) { mf._videoPaths.Add(path); }
             } 

@@ -110,6 +110,14 @@ namespace FenteTro.Tests
                 Assert.Equal(6, merged._imagePaths.Count);
                 Assert.Empty(merged._subFolders);
 
+                MediaFolder driveRoot = new MediaFolder();
+                driveRoot.Path_NoUpdate = Path.GetPathRoot(tree.Root);
+                MediaGallery_Transformable oneFolder = new MediaGallery_Transformable(root.Clone());
+                oneFolder.Add(driveRoot);
+                oneFolder.MergeToOneFolder();
+                Assert.Equal(driveRoot.Path, oneFolder._mediaFolders.Single().Path);
+                Assert.Equal(3, oneFolder._mediaFolders.Single()._imagePaths.Count);
+
                 MediaFolder cut = root.Clone();
                 MediaGallery_Transformable.ST_CutBranches(cut, -1);
                 Assert.Equal(root.ExportXML(), cut.ExportXML());
