@@ -179,10 +179,10 @@ namespace FenteTro
                     //  Initialize an HttpWebRequest for the current URL. FENTETRO_UPDATE_URL, when set,
                     //  points it at another server, such as stubs/ served on this machine.
                     HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("FENTETRO_UPDATE_URL") ?? "http://updates.gallery-server.example/Documents/new_version.xml");
-                    HttpWebResponse webResponse = (HttpWebResponse)webReq.GetResponse();
+                    using HttpWebResponse webResponse = (HttpWebResponse)webReq.GetResponse();
                     Stream receiveStream = webResponse.GetResponseStream();
                     Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
-                    StreamReader readStream = new StreamReader(receiveStream, encode);
+                    using StreamReader readStream = new StreamReader(receiveStream, encode);
                     Console.WriteLine("\r\nResponse stream received.");
                     Char[] read = new Char[256];
                     int count = readStream.Read(read, 0, 256);
@@ -209,7 +209,7 @@ namespace FenteTro
 
 
 
-                    XmlTextReader reader = new XmlTextReader(defaultInfo);
+                    using XmlTextReader reader = new XmlTextReader(defaultInfo);
                     reader.XmlResolver = null;
                     reader.ReadStartElement("new_version");
                     while (reader.IsEmptyElement) { reader.Read(); }
@@ -237,11 +237,13 @@ namespace FenteTro
                                 _returnValue._URL = reader.ReadString();
                                 reader.ReadEndElement();
                                 break;
+                            default:
+                                reader.Skip();
+                                break;
                         }
                         while (reader.IsEmptyElement) { reader.Read(); }
                     }
                     reader.ReadEndElement();
-                    reader.Close();
                 }
                 catch (Exception error)
                 {
@@ -258,7 +260,15 @@ namespace FenteTro
                 }
                 if (!_isFailed)
                 {
-                    CheckUpdate(_checkUpdateLevel);
+                    try
+                    {
+                        CheckUpdate(_checkUpdateLevel);
+                    }
+                    catch (Exception error)
+                    {
+                        if (_showError)
+                            MessageBox.Show("Unable to read the latest version info.\n\nError Detail:\n" + error.ToString(), "Error", MessageBoxButton.OK);
+                    }
                 }
                 _isProcessing = false;
                 _isFailed = false;
@@ -268,15 +278,17 @@ namespace FenteTro
                 string msg = "";
                 msg += "Publish Date: " + _returnValue._date.ToShortDateString() + "\n";
                 msg += "Comment: " + _returnValue._comment + "\n";
-                string[] latestVersion = _returnValue._versionNumber.Split(new char[] { '.' });
+                // A part missing from the published version counts as 0. Each part weighs less than
+                // the one before it, so 2.0.0 is above 1.10.0.
+                string[] latestVersion = (_returnValue._versionNumber + ".0.0").Split(new char[] { '.' });
                 string curVersionText = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 string[] curVersion = curVersionText.Split(new char[] { '.' });
                 int latestMain = Int32.Parse(latestVersion[0]);
-                int latestSub = Int32.Parse(latestVersion[0] + latestVersion[1]);
-                int latestDetail = Int32.Parse(latestVersion[0] + latestVersion[1] + latestVersion[2]);
+                long latestSub = latestMain * 100000L + Int32.Parse(latestVersion[1]);
+                long latestDetail = latestSub * 100000L + Int32.Parse(latestVersion[2]);
                 int curMain = Int32.Parse(curVersion[0]);
-                int curSub = Int32.Parse(curVersion[0] + curVersion[1]);
-                int curDetail = Int32.Parse(curVersion[0] + curVersion[1] + curVersion[2]);
+                long curSub = curMain * 100000L + Int32.Parse(curVersion[1]);
+                long curDetail = curSub * 100000L + Int32.Parse(curVersion[2]);
                 int flag = -1;
                 if (checkUpdateLevel >= 1 && curMain < latestMain) flag = 1;
                 else if (checkUpdateLevel >= 2 && curSub < latestSub) flag = 2;
