@@ -135,12 +135,14 @@ namespace FenteTro {
         }
         /// <summary>
         /// Builds a fresh manager, then copies only the selected indexes. The constructor calls
-        /// load, which already swaps Application.Current.Resources to the default skins.
+        /// load, which swaps Application.Current.Resources to the default skins, so the copied
+        /// indexes are loaded again.
         /// </summary>
         public SkinManager Clone() {
             SkinManager clone = new SkinManager();
             foreach (SkinList list in _skinDB)
                 clone.GetSkinList(list.Name)._index = list._index;
+            clone.load();
             return clone;
         }
 
