@@ -435,9 +435,10 @@ namespace FenteTro
             doubleAnimation.Duration = new Duration(Duration);
             Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(OpacityProperty));
             storyboard.Children.Add(doubleAnimation);
-            // Compose hands off from any running opacity animation instead of jumping. The cast
-            // requires every child to be a FrameworkElement.
-            storyboard.Begin((FrameworkElement)element, HandoffBehavior.Compose);
+            // SnapshotAndReplace starts from the current opacity instead of jumping and drops the
+            // earlier animation, so finished fades do not pile up. The cast requires every child
+            // to be a FrameworkElement.
+            storyboard.Begin((FrameworkElement)element, HandoffBehavior.SnapshotAndReplace);
         }
 
         /// <summary>
@@ -466,9 +467,10 @@ namespace FenteTro
             });
             Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath(OpacityProperty));
             storyboard.Children.Add(doubleAnimation);
-            // Compose hands off from any running opacity animation instead of jumping. The cast
-            // requires every child to be a FrameworkElement.
-            storyboard.Begin((FrameworkElement)element, HandoffBehavior.Compose);
+            // SnapshotAndReplace starts from the current opacity instead of jumping and drops the
+            // earlier animation, so finished fades do not pile up. The cast requires every child
+            // to be a FrameworkElement.
+            storyboard.Begin((FrameworkElement)element, HandoffBehavior.SnapshotAndReplace);
         }
 
         /// <summary>
@@ -531,10 +533,17 @@ namespace FenteTro
         protected override Size MeasureOverride(Size availableSize)
         {
             Size userSize = availableSize;
+            // An infinite desired size is not allowed, so where the room is unbounded the panel
+            // asks for its largest child in that direction.
+            Size childrenSize = new Size();
             foreach (UIElement child in InternalChildren)
             {
                 child.Measure(userSize);
+                childrenSize.Width = Math.Max(childrenSize.Width, child.DesiredSize.Width);
+                childrenSize.Height = Math.Max(childrenSize.Height, child.DesiredSize.Height);
             }
+            if (double.IsInfinity(availableSize.Width)) availableSize.Width = childrenSize.Width;
+            if (double.IsInfinity(availableSize.Height)) availableSize.Height = childrenSize.Height;
             return availableSize;
         }
 
