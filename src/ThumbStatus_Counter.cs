@@ -44,9 +44,11 @@ namespace FenteTro
 		// A little method providing a simple way to fire the event.
 		private void NotifyPropertyChanged(string info)
 		{
-			// With no subscribers nothing is raised.
-			if (this._propertyChanged != null)
-			this._propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(info));
+			// With no subscribers nothing is raised. The field is read once, so a handler removed
+			// meanwhile on another thread cannot leave it null between the check and the call.
+			System.ComponentModel.PropertyChangedEventHandler handler = this._propertyChanged;
+			if (handler != null)
+			handler(this, new System.ComponentModel.PropertyChangedEventArgs(info));
 		}
 		
 		private long _Original;
