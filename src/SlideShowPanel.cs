@@ -218,6 +218,14 @@ namespace FenteTro
             Loaded += (sender, e) =>
             {
                 InitOnScreen();
+                if (_playingWhenUnloaded)
+                    IsPlaying = true;
+            };
+            // Off the visual tree the ticker stops, so it no longer roots the panel; it resumes on Loaded.
+            Unloaded += (sender, e) =>
+            {
+                _playingWhenUnloaded = IsPlaying;
+                IsPlaying = false;
             };
         }
 
@@ -568,6 +576,8 @@ namespace FenteTro
         private SampleEventHandler p;
 
         private DispatcherTimer _slideTicker = new DispatcherTimer();
+
+        private Boolean _playingWhenUnloaded;
 
         private int _topIndex = -1;
 
