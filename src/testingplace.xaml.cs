@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using System.Timers;
 using System.Windows.Controls.Primitives;
-using System.Windows.Threading;
 using System.Windows.Forms;
 
 namespace FenteTro
