@@ -64,12 +64,12 @@ namespace FenteTro
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                p += value;
+                _sampleEvent += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                p -= value;
+                _sampleEvent -= value;
             }
         }
 
@@ -79,9 +79,9 @@ namespace FenteTro
         /// <param name="index">新添加的元素的引用</param>
         protected virtual void RaiseSampleEvent_In(int index)
         {
-            // The constructor always subscribes a handler, so p is non-null here unless every
-            // handler, including that one, has been removed.
-            p(this, new SampleEventArgs(index, true));
+            // The constructor always subscribes a handler, so _sampleEvent is non-null here unless
+            // every handler, including that one, has been removed.
+            _sampleEvent(this, new SampleEventArgs(index, true));
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace FenteTro
         /// <param name="index">被移除的元素的引用</param>
         protected virtual void RaiseSampleEvent_Out(int index)
         {
-            p(this, new SampleEventArgs(index, false));
+            _sampleEvent(this, new SampleEventArgs(index, false));
         }
 
         #endregion
@@ -573,7 +573,7 @@ namespace FenteTro
 
         #endregion
 
-        private SampleEventHandler p;
+        private SampleEventHandler _sampleEvent;
 
         private DispatcherTimer _slideTicker = new DispatcherTimer();
 
