@@ -436,8 +436,6 @@ namespace FenteTro
                 // when its animation completes, after delay plus duration.
                 RaiseSampleEvent_In(index);
             }
-            // This replaces the instance created above. Only this one is configured and started.
-            doubleAnimation = new DoubleAnimation();
             doubleAnimation.To = 1;
             doubleAnimation.BeginTime = beginTime;
             doubleAnimation.Duration = new Duration(Duration);
