@@ -73,14 +73,14 @@ namespace FenteTro
         public void Update_threaded(System.Threading.ThreadPriority priority, int millisecondDelay)
         {            
             _millisecondDelay = millisecondDelay;
-            Thread From = new Thread(Update_ThreadDebugMessage);
-            From.Priority = priority;
-            From.Start();
+            Thread updateThread = new Thread(Update_AfterDelay);
+            updateThread.Priority = priority;
+            updateThread.Start();
             // Spins until the new thread reports alive, so the call does not return before the
             // thread has started.
-            while (From.IsAlive == false) { }
+            while (updateThread.IsAlive == false) { }
         }
-        private void Update_ThreadDebugMessage()
+        private void Update_AfterDelay()
         {
             Thread.Sleep(_millisecondDelay);
             Update();           
