@@ -122,7 +122,6 @@ namespace FenteTro
             if (new FileInfo(folderPath).FullName.ToUpper().Contains(_path.ToUpper()) == false) { return null; }
             if (new FileInfo(folderPath).FullName.ToUpper() == _path.ToUpper()) { return this; }
 
-            MediaFolder mediaFolder = null;
             MediaFolder temp;
 
             foreach (MediaFolder mf in _subFolders)
@@ -130,7 +129,7 @@ namespace FenteTro
                 temp = mf.Find(folderPath);
                 if (temp != null) return temp;
             }
-            return mediaFolder;
+            return null;
         }
         #endregion Navigation Methods
 
