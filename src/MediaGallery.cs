@@ -525,7 +525,7 @@ namespace FenteTro
                     {
                         for (int i = 0; i < toCount; i++)
                         {
-                            outputPaths.Add(list[(int)(((double)list.Count / (double)toCount) * i)]);
+                            outputPaths.Add(list[(int)(((double)list.Count / toCount) * i)]);
                         }
                         break;
                     }
