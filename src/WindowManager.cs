@@ -114,8 +114,8 @@ namespace FenteTro {
             // a width or height of -1 keeps the current size. An unrecognised state keeps the
             // current state, and an unrecognised ByAuto state becomes Maximized. The exception
             // still propagates after finally, so UpdateWindowProperties runs only on success.
-            double _locationX = 0;
-            double _locationY = 0;
+            double _locationX = _default_locationX;
+            double _locationY = _default_locationY;
             double _width = -1;
             double _height = -1;
             string __savedWindowState = "Auto";
