@@ -145,21 +145,21 @@ namespace FenteTro {
                     myReader.XmlResolver = null;
                     obj.ImportXML(myReader);
                 } catch (Exception e) {
-                    FileInfo x = new FileInfo(path);
-                    DateTime temp = DateTime.Now;
+                    FileInfo file = new FileInfo(path);
+                    DateTime now = DateTime.Now;
                     // Example name: "Gallery DB.xml 2024-3-7 9-5-2.xml". Parts are not zero-padded
                     // and resolution is one second, so two failures of the same file within a
                     // second share a name. The copy's overwrite flag lets the later one replace
                     // the earlier.
-                    FileInfo y = new FileInfo(_ErrorConfigFolderPath + @"\" + x.Name + " " + temp.Year + "-" +
-                                              temp.Month + "-" + temp.Day + " " + temp.Hour + "-" + temp.Minute +
-                                              "-" + temp.Second + x.Extension);
-                    MessageBox.Show("Unable to setup " + purpose + ".\r\nDefault Applied.\r\nFile: " + x.FullName + "\r\nMoved To: " + y.FullName + "\r\nError Message:\r\n" + e.ToString(), "Parse Error");
+                    FileInfo copy = new FileInfo(_ErrorConfigFolderPath + @"\" + file.Name + " " + now.Year + "-" +
+                                                 now.Month + "-" + now.Day + " " + now.Hour + "-" + now.Minute +
+                                                 "-" + now.Second + file.Extension);
+                    MessageBox.Show("Unable to setup " + purpose + ".\r\nDefault Applied.\r\nFile: " + file.FullName + "\r\nMoved To: " + copy.FullName + "\r\nError Message:\r\n" + e.ToString(), "Parse Error");
                     // The failed-config folder is created only when it is first needed.
-                    if (!y.Directory.Exists) {
-                        y.Directory.Create();
+                    if (!copy.Directory.Exists) {
+                        copy.Directory.Create();
                     }
-                    x.CopyTo(y.FullName, true);
+                    file.CopyTo(copy.FullName, true);
                 }
                 // Close sits in its own try because myReader is still null if the XmlTextReader
                 // constructor threw. The resulting exception is only logged to the console.
